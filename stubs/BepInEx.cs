@@ -66,6 +66,7 @@ namespace BepInEx.Configuration
         public ConfigFile(string path)
         {
             _path = path;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             if (!File.Exists(path)) return;
             string section = "";
             foreach (string raw in File.ReadAllLines(path))
@@ -83,7 +84,6 @@ namespace BepInEx.Configuration
                 ? (T)Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture)
                 : defaultValue;
             _bound.Add((section, $"## {description}\n{key} = {Convert.ToString(value, CultureInfo.InvariantCulture)}\n"));
-            Directory.CreateDirectory(Path.GetDirectoryName(_path));
             File.WriteAllLines(_path, _bound.GroupBy(e => e.Section)
                 .Select(g => $"[{g.Key}]\n\n" + string.Join("\n", g.Select(e => e.Text))));
             return new ConfigEntry<T> { Value = value };

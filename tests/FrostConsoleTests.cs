@@ -18,16 +18,20 @@ public class FrostConsoleTests
         File.WriteAllText(ConfigPath, "[Presets]\nNum3 = say x | say y\n");
         Console.instance = Host;
         var plugin = new FrostConsolePlugin();
-        typeof(FrostConsolePlugin).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, null);
+        Call(plugin, "Awake");
         return plugin;
     }
+
+    // Awake and Update are private: the loader and the engine call them by name.
+    private static void Call(FrostConsolePlugin plugin, string method) =>
+        typeof(FrostConsolePlugin).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, null);
 
     private static List<string> Press(KeyCode key, bool consoleOpen = true)
     {
         Host.Output.Clear();
         Console.Visible = consoleOpen;
         Input.Pressed = key;
-        typeof(FrostConsolePlugin).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Plugin, null);
+        Call(Plugin, "Update");
         Input.Pressed = null;
         return Host.Output;
     }
